@@ -1,0 +1,348 @@
+// Stand-in for the DevExpress data grid (a control library no registry here serves): a GridControl that shows
+// its DataSource in a Windows Forms DataGridView through its GridView, with only the members frmPivotReport calls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Linq;
+using DevExpress.Utils;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Base;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraPivotGrid;
+using DevExpress.XtraPrinting;
+
+namespace DevExpress.Export
+{
+    public enum ClipboardMode { Default, PlainText, Formatted }
+}
+
+namespace DevExpress.XtraGrid.Columns
+{
+    public class OptionsColumn
+    {
+        public bool AllowEdit { get; set; } = true;
+    }
+
+    public class GridColumn
+    {
+        public string FieldName { get; set; }
+        public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Base
+{
+    public abstract class BaseView : Component, ISupportInitialize
+    {
+        public GridControl GridControl { get; set; }
+        public string Name { get; set; }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
+        internal abstract void Bind();
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Grid
+{
+    public enum GridMultiSelectMode { RowSelect, CellSelect }
+
+    public class RowClickEventArgs : EventArgs
+    {
+    }
+
+    public delegate void RowClickEventHandler(object sender, RowClickEventArgs e);
+
+    public class GridOptionsClipboard
+    {
+        public DefaultBoolean AllowCopy { get; set; }
+        public DefaultBoolean AllowExcelFormat { get; set; }
+        public DevExpress.Export.ClipboardMode ClipboardMode { get; set; }
+    }
+
+    public class GridOptionsSelection
+    {
+        public bool MultiSelect { get; set; }
+        public GridMultiSelectMode MultiSelectMode { get; set; }
+    }
+
+    public class GridOptionsView
+    {
+        public bool ShowFooter { get; set; }
+        public bool ColumnAutoWidth { get; set; } = true;
+    }
+
+    public class GridOptionsBehavior
+    {
+        public bool Editable { get; set; } = true;
+    }
+
+    public class GridView : BaseView
+    {
+        private string activeFilterString = "";
+
+        public event RowClickEventHandler RowClick;
+
+        public List<GridColumn> Columns { get; } = new List<GridColumn>();
+        public GridOptionsClipboard OptionsClipboard { get; } = new GridOptionsClipboard();
+        public GridOptionsSelection OptionsSelection { get; } = new GridOptionsSelection();
+        public GridOptionsView OptionsView { get; } = new GridOptionsView();
+        public GridOptionsBehavior OptionsBehavior { get; } = new GridOptionsBehavior();
+        public int FocusedRowHandle => GridControl.Grid.CurrentCell?.RowIndex ?? -1;
+
+        public string GroupPanelText
+        {
+            get
+            {
+                return GridControl.GroupPanel.Text;
+            }
+            set
+            {
+                GridControl.GroupPanel.Text = value;
+                GridControl.GroupPanel.Visible = !string.IsNullOrEmpty(value);
+            }
+        }
+
+        public string ActiveFilterString
+        {
+            get
+            {
+                return activeFilterString;
+            }
+            set
+            {
+                activeFilterString = value;
+                Bind();
+            }
+        }
+
+        public void RefreshData()
+        {
+            Bind();
+        }
+
+        public void BestFitColumns()
+        {
+            GridControl.Grid.AutoResizeColumns();
+        }
+
+        public object GetRow(int rowHandle)
+        {
+            return GridControl.Grid.Rows[rowHandle].Tag;
+        }
+
+        public void DeleteRow(int rowHandle)
+        {
+            GridControl.Grid.Rows.RemoveAt(rowHandle);
+        }
+
+        // The columns' order, width, visibility and sort, as XML.
+        public void SaveLayoutToStream(Stream stream)
+        {
+            DataGridView grid = GridControl.Grid;
+            ControlText.SaveLayout(stream, new XElement("GridLayout", grid.Columns.Cast<DataGridViewColumn>().Select(column => new XElement("Column",
+                new XAttribute("Name", column.Name), new XAttribute("Index", column.DisplayIndex), new XAttribute("Width", column.Width),
+                new XAttribute("Visible", column.Visible), new XAttribute("Sort", grid.SortedColumn == column ? grid.SortOrder : SortOrder.None)))));
+        }
+
+        public void RestoreLayoutFromStream(Stream stream)
+        {
+            DataGridView grid = GridControl.Grid;
+            foreach (XElement saved in XElement.Load(stream).Elements("Column").OrderBy(saved => (int)saved.Attribute("Index")))
+            {
+                DataGridViewColumn column = grid.Columns[(string)saved.Attribute("Name")];
+                if (column == null)
+                {
+                    continue;
+                }
+                column.DisplayIndex = (int)saved.Attribute("Index");
+                column.Width = (int)saved.Attribute("Width");
+                column.Visible = (bool)saved.Attribute("Visible");
+                SortOrder sort = (SortOrder)Enum.Parse(typeof(SortOrder), (string)saved.Attribute("Sort"));
+                if (sort != SortOrder.None)
+                {
+                    grid.Sort(column, sort == SortOrder.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending);
+                }
+            }
+        }
+
+        internal void OnRowClick()
+        {
+            RowClick?.Invoke(this, new RowClickEventArgs());
+        }
+
+        internal bool CanEdit(int columnIndex)
+        {
+            return OptionsBehavior.Editable && Columns[columnIndex].OptionsColumn.AllowEdit;
+        }
+
+        // A DataTable (or drill-down rows) shows through ActiveFilterString; any other list shows one column per property.
+        internal override void Bind()
+        {
+            DataGridView grid = GridControl?.Grid;
+            if (grid == null)
+            {
+                return;
+            }
+            grid.Rows.Clear();
+            grid.Columns.Clear();
+            Columns.Clear();
+            object source = GridControl.DataSource;
+            DataTable table = source as DataTable ?? (source as PivotDrillDownDataSource)?.Table;
+            if (table != null)
+            {
+                foreach (DataColumn column in table.Columns)
+                {
+                    AddColumn(grid, column.ColumnName, column.DataType);
+                }
+                foreach (DataRowView row in new DataView(table, activeFilterString, "", DataViewRowState.CurrentRows))
+                {
+                    grid.Rows[grid.Rows.Add(row.Row.ItemArray)].Tag = row;
+                }
+            }
+            else if (source is IEnumerable list)
+            {
+                PropertyDescriptor[] properties = null;
+                foreach (object item in list)
+                {
+                    if (properties == null)
+                    {
+                        properties = TypeDescriptor.GetProperties(item).Cast<PropertyDescriptor>().ToArray();
+                        foreach (PropertyDescriptor property in properties)
+                        {
+                            AddColumn(grid, property.Name, typeof(object));
+                        }
+                    }
+                    grid.Rows[grid.Rows.Add(properties.Select(property => property.GetValue(item)).ToArray())].Tag = item;
+                }
+            }
+        }
+
+        private void AddColumn(DataGridView grid, string name, Type type)
+        {
+            grid.Columns.Add(new DataGridViewTextBoxColumn { Name = name, HeaderText = name, ValueType = type, SortMode = DataGridViewColumnSortMode.Automatic });
+            Columns.Add(new GridColumn { FieldName = name });
+        }
+    }
+}
+
+namespace DevExpress.XtraGrid
+{
+    public class GridControl : Panel, ISupportInitialize, ITextDocument
+    {
+        internal readonly DataGridView Grid = new DataGridView
+        {
+            Dock = DockStyle.Fill,
+            AllowUserToAddRows = false,
+            AllowUserToDeleteRows = false,
+            AllowUserToOrderColumns = true,
+            SelectionMode = DataGridViewSelectionMode.FullRowSelect
+        };
+        internal readonly Label GroupPanel = new Label { Dock = DockStyle.Top, Height = 24, Visible = false };
+        private object dataSource;
+        private BaseView mainView;
+
+        public GridControl()
+        {
+            Controls.Add(Grid);
+            Controls.Add(GroupPanel);
+            Grid.CellClick += (sender, e) =>
+            {
+                if (e.RowIndex >= 0)
+                {
+                    (mainView as GridView)?.OnRowClick();
+                }
+            };
+            Grid.CellBeginEdit += (sender, e) => e.Cancel = !((mainView as GridView)?.CanEdit(e.ColumnIndex) ?? false);
+        }
+
+        public List<BaseView> ViewCollection { get; } = new List<BaseView>();
+
+        public BaseView MainView
+        {
+            get
+            {
+                return mainView;
+            }
+            set
+            {
+                mainView = value;
+                value.GridControl = this;
+                value.Bind();
+            }
+        }
+
+        public object DataSource
+        {
+            get
+            {
+                return dataSource;
+            }
+            set
+            {
+                dataSource = value;
+                mainView?.Bind();
+            }
+        }
+
+        public void BeginInit()
+        {
+        }
+
+        public void EndInit()
+        {
+        }
+
+        public void ExportToXlsx(string filePath)
+        {
+            File.WriteAllLines(filePath, ControlText.Lines(Grid, true));
+        }
+
+        IEnumerable<string> ITextDocument.GetLines()
+        {
+            return ControlText.Lines(Grid, true);
+        }
+
+        protected override void OnContextMenuStripChanged(EventArgs e)
+        {
+            base.OnContextMenuStripChanged(e);
+            Grid.ContextMenuStrip = ContextMenuStrip;
+        }
+    }
+
+    internal static class ControlText
+    {
+        public static void SaveLayout(Stream stream, XElement layout)
+        {
+            using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings { Encoding = System.Text.Encoding.ASCII }))
+            {
+                layout.Save(writer);
+            }
+        }
+
+        // The visible columns in display order, tab-separated: the captions if asked, then each row as shown.
+        public static IEnumerable<string> Lines(DataGridView grid, bool captions)
+        {
+            List<DataGridViewColumn> columns = grid.Columns.Cast<DataGridViewColumn>().Where(column => column.Visible).OrderBy(column => column.DisplayIndex).ToList();
+            if (captions)
+            {
+                yield return string.Join("\t", columns.Select(column => column.HeaderText));
+            }
+            foreach (DataGridViewRow row in grid.Rows)
+            {
+                yield return string.Join("\t", columns.Select(column => Convert.ToString(row.Cells[column.Index].FormattedValue)));
+            }
+        }
+    }
+}
