@@ -528,6 +528,7 @@ namespace SYRAREX.Winform
                 keyValuePairs.Add("pPageID", pageID);
                 keyValuePairs.Add("pLoggedInUserID", Properties.Settings.Default.UserID);
                 keyValuePairs.Add("pFormatName", formatName);
+                keyValuePairs.Add("pControlType", radioGrp.SelectedIndex == 1 ? "pivot" : "grid");
                 string url = Config.Configuration["ApiSettings:BackEndApiUrl"] + "api/Common/GetGridLayout";
                 var data = await commonFunctions.GetXmlDataFromApi(url, keyValuePairs);
                 if (data == "False")

@@ -236,6 +236,10 @@ namespace DevExpress.XtraEditors
 {
     public class SimpleButton : Button
     {
+        public SimpleButton()
+        {
+            AutoSize = true;
+        }
     }
 
     public class LabelControl : Label

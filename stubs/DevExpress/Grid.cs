@@ -158,23 +158,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public void RestoreLayoutFromStream(Stream stream)
         {
-            DataGridView grid = GridControl.Grid;
-            foreach (XElement saved in XElement.Load(stream).Elements("Column").OrderBy(saved => (int)saved.Attribute("Index")))
-            {
-                DataGridViewColumn column = grid.Columns[(string)saved.Attribute("Name")];
-                if (column == null)
-                {
-                    continue;
-                }
-                column.DisplayIndex = (int)saved.Attribute("Index");
-                column.Width = (int)saved.Attribute("Width");
-                column.Visible = (bool)saved.Attribute("Visible");
-                SortOrder sort = (SortOrder)Enum.Parse(typeof(SortOrder), (string)saved.Attribute("Sort"));
-                if (sort != SortOrder.None)
-                {
-                    grid.Sort(column, sort == SortOrder.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending);
-                }
-            }
+            Bind(XElement.Load(stream));
         }
 
         internal void OnRowClick()
@@ -187,52 +171,53 @@ namespace DevExpress.XtraGrid.Views.Grid
             return OptionsBehavior.Editable && Columns[columnIndex].OptionsColumn.AllowEdit;
         }
 
-        // A DataTable (or drill-down rows) shows through ActiveFilterString; any other list shows one column per property.
         internal override void Bind()
+        {
+            Bind(null);
+        }
+
+        // A DataTable (or drill-down rows) shows through ActiveFilterString, any other list one column per property;
+        // a restored layout gives the columns' order, width, visibility and sort.
+        private void Bind(XElement layout)
         {
             DataGridView grid = GridControl?.Grid;
             if (grid == null)
             {
                 return;
             }
+            Dictionary<string, bool> allowEdit = Columns.ToDictionary(column => column.FieldName, column => column.OptionsColumn.AllowEdit);
             grid.Rows.Clear();
             grid.Columns.Clear();
             Columns.Clear();
             object source = GridControl.DataSource;
             DataTable table = source as DataTable ?? (source as PivotDrillDownDataSource)?.Table;
-            if (table != null)
+            IEnumerable list = table != null ? new DataView(table, activeFilterString, "", DataViewRowState.CurrentRows) : source as IEnumerable ?? new object[0];
+            List<object> items = list.Cast<object>().ToList();
+            PropertyDescriptorCollection properties = list is ITypedList typed ? typed.GetItemProperties(null) : items.Count > 0 ? TypeDescriptor.GetProperties(items[0]) : PropertyDescriptorCollection.Empty;
+            List<XElement> saved = layout?.Elements("Column").ToList() ?? new List<XElement>();
+            List<PropertyDescriptor> shown = properties.Cast<PropertyDescriptor>()
+                .OrderBy(property => (int?)saved.FirstOrDefault(column => (string)column.Attribute("Name") == property.Name)?.Attribute("Index") ?? int.MaxValue).ToList();
+            foreach (PropertyDescriptor property in shown)
             {
-                foreach (DataColumn column in table.Columns)
+                grid.Columns.Add(new DataGridViewTextBoxColumn { Name = property.Name, HeaderText = property.Name, ValueType = property.PropertyType, SortMode = DataGridViewColumnSortMode.Automatic });
+                bool editable;
+                Columns.Add(new GridColumn { FieldName = property.Name, OptionsColumn = { AllowEdit = !allowEdit.TryGetValue(property.Name, out editable) || editable } });
+            }
+            foreach (object item in items)
+            {
+                grid.Rows[grid.Rows.Add(shown.Select(property => property.GetValue(item)).ToArray())].Tag = item;
+            }
+            foreach (XElement column in saved.Where(column => grid.Columns.Contains((string)column.Attribute("Name"))))
+            {
+                DataGridViewColumn target = grid.Columns[(string)column.Attribute("Name")];
+                target.Width = (int)column.Attribute("Width");
+                target.Visible = (bool)column.Attribute("Visible");
+                SortOrder sort = (SortOrder)Enum.Parse(typeof(SortOrder), (string)column.Attribute("Sort"));
+                if (sort != SortOrder.None)
                 {
-                    AddColumn(grid, column.ColumnName, column.DataType);
-                }
-                foreach (DataRowView row in new DataView(table, activeFilterString, "", DataViewRowState.CurrentRows))
-                {
-                    grid.Rows[grid.Rows.Add(row.Row.ItemArray)].Tag = row;
+                    grid.Sort(target, sort == SortOrder.Ascending ? ListSortDirection.Ascending : ListSortDirection.Descending);
                 }
             }
-            else if (source is IEnumerable list)
-            {
-                PropertyDescriptor[] properties = null;
-                foreach (object item in list)
-                {
-                    if (properties == null)
-                    {
-                        properties = TypeDescriptor.GetProperties(item).Cast<PropertyDescriptor>().ToArray();
-                        foreach (PropertyDescriptor property in properties)
-                        {
-                            AddColumn(grid, property.Name, typeof(object));
-                        }
-                    }
-                    grid.Rows[grid.Rows.Add(properties.Select(property => property.GetValue(item)).ToArray())].Tag = item;
-                }
-            }
-        }
-
-        private void AddColumn(DataGridView grid, string name, Type type)
-        {
-            grid.Columns.Add(new DataGridViewTextBoxColumn { Name = name, HeaderText = name, ValueType = type, SortMode = DataGridViewColumnSortMode.Automatic });
-            Columns.Add(new GridColumn { FieldName = name });
         }
     }
 }
@@ -262,6 +247,13 @@ namespace DevExpress.XtraGrid
                 if (e.RowIndex >= 0)
                 {
                     (mainView as GridView)?.OnRowClick();
+                }
+            };
+            Grid.CellMouseDown += (sender, e) =>
+            {
+                if (e.Button == MouseButtons.Right && e.RowIndex >= 0)
+                {
+                    Grid.CurrentCell = Grid.Rows[e.RowIndex].Cells[Math.Max(0, e.ColumnIndex)];
                 }
             };
             Grid.CellBeginEdit += (sender, e) => e.Cancel = !((mainView as GridView)?.CanEdit(e.ColumnIndex) ?? false);
