@@ -208,7 +208,6 @@ namespace SYRAREX.Winform.Tests
     {
         private static Report Detail()
         {
-            Report.DeleteFormats();
             Report report = new Report("1,Pivot");
             report.Display("Acme");
             return report;

@@ -167,6 +167,7 @@ namespace SYRAREX.Winform.Tests
 
         public Report(string page)
         {
+            DeleteFormats();
             Form = Program.CreateForm(new[] { page });
             Form.Show();
             Ui.WaitFor(() => Filters.Count > 0, "the filter pop-up");
@@ -273,7 +274,7 @@ namespace SYRAREX.Winform.Tests
                 .Select(row => (string)row.FormatName).ToList();
         }
 
-        public static void DeleteFormats()
+        private static void DeleteFormats()
         {
             foreach (string controlType in new[] { "grid", "pivot" })
             {
