@@ -1,5 +1,5 @@
-// Stand-in for the DevExpress editors, layout and splash screen (a control library no registry here serves):
-// plain Windows Forms controls with only the members that frmPivotReport and its Designer call.
+// Stand-in for the DevExpress editors, layout, splash screen and data source (a control library no registry here
+// serves): plain Windows Forms controls and classes with only the members that frmPivotReport and its Designer call.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -67,6 +67,19 @@ namespace DevExpress.XtraEditors.Controls
 
         public object Value { get; }
         public string Description { get; }
+    }
+}
+
+namespace DevExpress.DataAccess.Json
+{
+    public class JsonDataSource : Component
+    {
+        public JsonDataSource(IContainer container)
+        {
+            container.Add(this);
+        }
+
+        public string Name { get; set; }
     }
 }
 

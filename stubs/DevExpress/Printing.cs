@@ -23,19 +23,6 @@ namespace DevExpress.Drawing.Printing
     public enum DXPaperKind { Letter, A4 }
 }
 
-namespace DevExpress.DataAccess.Json
-{
-    public class JsonDataSource : Component
-    {
-        public JsonDataSource(IContainer container)
-        {
-            container.Add(this);
-        }
-
-        public string Name { get; set; }
-    }
-}
-
 namespace DevExpress.XtraPrinting
 {
     // What a control prints: its content as lines of tab-separated text.
