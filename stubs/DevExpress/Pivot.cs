@@ -322,7 +322,6 @@ namespace DevExpress.XtraPivotGrid
             field.Area = area;
             field.AreaIndex = target.Count == 0 ? 0 : target.Max(other => other.AreaIndex) + 1;
             FieldAreaChanged?.Invoke(this, new PivotFieldEventArgs(field));
-            Draw();
         }
 
         internal void Draw()
