@@ -198,7 +198,7 @@ namespace SYRAREX.Winform
                                 switch (property.Value.Type)
                                 {
                                     case JTokenType.Integer:
-                                        columnType = typeof(int);
+                                        columnType = jsonData.Any(item => (item as JObject)?[property.Name]?.Type == JTokenType.Float) ? typeof(decimal) : typeof(int);
                                         break;
                                     case JTokenType.Float:
                                         columnType = typeof(decimal);
@@ -227,7 +227,7 @@ namespace SYRAREX.Winform
                             switch (property.Value.Type)
                             {
                                 case JTokenType.Integer:
-                                    columnType = typeof(int);
+                                    columnType = jsonData.Any(item => (item as JObject)?[property.Name]?.Type == JTokenType.Float) ? typeof(decimal) : typeof(int);
                                     break;
                                 case JTokenType.Float:
                                     columnType = typeof(decimal);
@@ -536,7 +536,7 @@ namespace SYRAREX.Winform
                     return;
                 }
 
-                MemoryStream stream = new MemoryStream(Encoding.ASCII.GetBytes(data));
+                MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(data));
 
                 if (radioGrp.SelectedIndex == 1)
                 {
@@ -554,7 +554,7 @@ namespace SYRAREX.Winform
         }
 
 
-        private async void LoadFormatData()
+        private async Task LoadFormatData()
         {
             Dictionary<string, object> keyValuePairs = new Dictionary<string, object>();
             keyValuePairs.Add("pPageID", pageID);
@@ -607,7 +607,7 @@ namespace SYRAREX.Winform
                     SplashScreenManager.Default.SetWaitFormDescription("Loading...");
                 }
 
-                LoadFormatData();
+                await LoadFormatData();
             }
             catch (Exception ex)
             {
@@ -628,6 +628,10 @@ namespace SYRAREX.Winform
             GridView gridView2;
             try
             {
+                foreach (Control control in this.formatpopupContainerControl.Controls.Cast<Control>().ToList())
+                {
+                    control.Dispose();
+                }
                 this.formatpopupContainerControl.Controls.Clear();
 
                 LayoutControl layoutControl = new LayoutControl
@@ -1394,6 +1398,9 @@ namespace SYRAREX.Winform
                 composLink.Margins.Bottom = 60;
                 composLink.PrintingSystem.Document.AutoFitToPagesWidth = 1;
                 composLink.ShowPreviewDialog();
+                composLink.PrintingSystem.Dispose();
+                composLink.Dispose();
+                printableComponentLink1.Dispose();
             }
             catch (Exception ex)
             {

@@ -317,7 +317,7 @@ namespace DevExpress.XtraGrid
     {
         public static void SaveLayout(Stream stream, XElement layout)
         {
-            using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings { Encoding = System.Text.Encoding.ASCII }))
+            using (System.Xml.XmlWriter writer = System.Xml.XmlWriter.Create(stream))
             {
                 layout.Save(writer);
             }

@@ -77,12 +77,12 @@ namespace DevExpress.XtraPrinting
         public int AutoFitToPagesWidth { get; set; }
     }
 
-    public class PrintingSystem
+    public class PrintingSystem : Component
     {
         public PrintingDocument Document { get; } = new PrintingDocument();
     }
 
-    public class Link
+    public class Link : Component
     {
         public Link()
             : this(new PrintingSystem())
