@@ -1,47 +1,25 @@
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraPivotGrid;
 using DevExpress.XtraPrintingLinks;
 using DevExpress.XtraSplashScreen;
-using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Reflection.Metadata;
 using System.Text;
-using System.Text.Json;
 using System.Threading.Tasks;
-using System.Web;
 using System.Windows.Forms;
 using System.Xml;
 using DevExpress.Utils;
-using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraLayout;
-using DevExpress.XtraLayout.Utils;
 using DevExpress.XtraPrinting;
-using Microsoft.CSharp.RuntimeBinder;
-using Newtonsoft.Json.Converters;
-using File = System.IO.File;
-using Point = System.Drawing.Point;
-using Bitmap = System.Drawing.Bitmap;
-using DevExpress.Drawing.Printing;
-using System.Drawing.Imaging;
-using Font = System.Drawing.Font;
-using System.Net.Http.Json;
-using System.Windows.Forms.Design;
-using Image = System.Drawing.Image;
-using TreeNode = System.Windows.Forms.TreeNode;
-using System.Text.Json.Nodes;
 
 namespace SYRAREX.Winform
 {
