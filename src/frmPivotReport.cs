@@ -272,8 +272,6 @@ namespace SYRAREX.Winform
                 return;
             }
 
-            DataRow col = jsonData.Rows[0];
-
             foreach (DataColumn column in jsonData.Columns)
             {
                 var pivotField = new PivotGridField
@@ -290,7 +288,6 @@ namespace SYRAREX.Winform
                 {
                     pivotField.ValueFormat.FormatType = DevExpress.Utils.FormatType.Numeric;
                     pivotField.ValueFormat.FormatString = "N2"; // Two decimal places
-                    pivotField.CellFormat.FormatType = FormatType.Numeric;
                     pivotField.CellFormat.FormatType = DevExpress.Utils.FormatType.Numeric;
                     pivotField.CellFormat.FormatString = "N2";
                 }
@@ -343,7 +340,7 @@ namespace SYRAREX.Winform
             {
                 string[] str = this.Tag.ToString().Split(',');
                 pageID = Convert.ToInt32(str[0]);
-                pagetype = str[1].ToString();
+                pagetype = str[1];
                 Dictionary<string, object> keyValuePairs = new Dictionary<string, object>();
                 keyValuePairs.Add("pPageID", pageID);
                 keyValuePairs.Add("pLoggedInUserID", Properties.Settings.Default.UserID);
@@ -643,7 +640,6 @@ namespace SYRAREX.Winform
                 gridView2.RowClick += GridView2_RowClick;
                 gridView2.GroupPanelText = "More than one format found, Please select one";
                 gridView2.OptionsSelection.MultiSelect = true;
-                gridView2.OptionsSelection.MultiSelectMode = GridMultiSelectMode.RowSelect;
 
                 // Add GridControl to LayoutControl
                 layoutControl.AddItem("", gridControl).TextVisible = false;
@@ -712,11 +708,9 @@ namespace SYRAREX.Winform
                 {
                     var row = view.GetRow(rowHandle);
                     var fieldValue = row == null ? null : ((dynamic)row)[view.Columns[0].FieldName];
-                    string fieldValueString = fieldValue?.ToString();
-
-                    string formatName = fieldValueString;
+                    string formatName = fieldValue?.ToString();
                     layoutFileName = formatName;
-                    await LoadFormat(fieldValueString);
+                    await LoadFormat(formatName);
                     formatPopupContainerEdit.ClosePopup();
                 }
             }
@@ -919,7 +913,6 @@ namespace SYRAREX.Winform
                     string watermark = item["WaterMark"]?.ToString();
                     bool isMandatory = Convert.ToBoolean(item["IsMandatory"]);
                     bool isVisible = Convert.ToBoolean(item["IsVisible"]);
-                    Control labelControl = new LabelControl { Text = watermark, Visible = (isVisible) };
                     Control control = await CreateFilterControl(cType, dataSource);
                     if (control != null)
                     {
@@ -1090,11 +1083,9 @@ namespace SYRAREX.Winform
 #pragma warning restore CA1416 // Validate platform compatibility
             {
                 Boolean isfilled = false;
-                string[] strStringArray = new string[] { };
-
                 if (ctrl.Tag != null)
                 {
-                    strStringArray = ctrl.Tag.ToString().Split(new string[] { "$" }, System.StringSplitOptions.None);
+                    string[] strStringArray = ctrl.Tag.ToString().Split(new string[] { "$" }, System.StringSplitOptions.None);
 
 
                     if (ctrl is DevExpress.XtraEditors.SearchLookUpEdit txtctrl && txtctrl.EditValue != null)
@@ -1174,12 +1165,10 @@ namespace SYRAREX.Winform
 #pragma warning restore CA1416 // Validate platform compatibility
             {
                 Boolean isfilled = false;
-                string[] strStringArray = new string[] { };
-
                 if (ctrl.Tag != null)
                 {
 
-                    strStringArray = ctrl.Tag.ToString().Split(new string[] { "," }, System.StringSplitOptions.None);
+                    string[] strStringArray = ctrl.Tag.ToString().Split(new string[] { "," }, System.StringSplitOptions.None);
 
 
                     if (strStringArray[2] == "A.FactoryID")
@@ -1274,10 +1263,9 @@ namespace SYRAREX.Winform
                 keyValuePairs.Add("pLoggedInUserID", Properties.Settings.Default.UserID);
                 keyValuePairs.Add("pPageID", pageID);
 
-                List<dynamic> dataType = new List<dynamic>();
                 api = "api/GenericPageRegister/GetGenericPageRegisterDataType";
                 url = Config.Configuration["ApiSettings:BackEndApiUrl"] + api;
-                dataType = await commonFunctions.GetDataFromApi(url, keyValuePairs);
+                List<dynamic> dataType = await commonFunctions.GetDataFromApi(url, keyValuePairs);
                 DataTable table1 = ConvertJsonDataToDataTable(dataType);
 
                 keyValuePairs = new Dictionary<string, object>();
@@ -1287,7 +1275,7 @@ namespace SYRAREX.Winform
                 keyValuePairs.Add("pSPName", pageAPI);
                 keyValuePairs.Add("pWhereString", FilterCriteria);
 
-                List<dynamic> searchData = new List<dynamic>();
+                List<dynamic> searchData;
                 if (pagetype == "Generic")
                 {
                     api = "api/GenericSearchRegister/GetSearchGridDictionary";
@@ -1398,11 +1386,10 @@ namespace SYRAREX.Winform
 
         void composLink_CreateMarginalHeaderArea(object sender, CreateAreaEventArgs e)
         {
-            String footerText = "";
-            footerText = "Northwind Traders Co." + ",";
-            footerText = footerText + Environment.NewLine + this.Text + Environment.NewLine + lblFilter.Text + "  " + layoutFileName;
+            string headerText = "Northwind Traders Co." + ",";
+            headerText = headerText + Environment.NewLine + this.Text + Environment.NewLine + lblFilter.Text + "  " + layoutFileName;
 
-            e.Graph.DrawString(footerText, Color.Navy,
+            e.Graph.DrawString(headerText, Color.Navy,
                 new RectangleF(0, 0, 900, 60),
                 DevExpress.XtraPrinting.BorderSide.None);
 
@@ -1415,24 +1402,22 @@ namespace SYRAREX.Winform
 
         void composLink_CreateMarginalFooterArea(object sender, CreateAreaEventArgs e)
         {
-            String footerText = "";
-            footerText = "Report Generate By SyraRex";
+            string footerText = "Report Generate By SyraRex";
 
             e.Graph.DrawString(footerText, Color.Navy,
                 new RectangleF(850, 0, 500, 60),
                 DevExpress.XtraPrinting.BorderSide.None);
 
-            DevExpress.XtraPrinting.TextBrick brick1 = e.Graph.DrawPageInfo(DevExpress.XtraPrinting.PageInfo.NumberOfTotal,
+            e.Graph.DrawPageInfo(DevExpress.XtraPrinting.PageInfo.NumberOfTotal,
             "Page {0} of {1}", Color.Navy,
             new RectangleF(850, 20, 200, 60),
             DevExpress.XtraPrinting.BorderSide.None);
         }
         void y_CreateReportHeaderArea(object sender, CreateAreaEventArgs e)
         {
-            string footerText = "";
-            footerText = "NT";
-            footerText = footerText + Environment.NewLine + this.Text + Environment.NewLine + lblFilter.Text;
-            TextBrick title1 = e.Graph.DrawString(footerText, Color.Navy,
+            string headerText = "NT";
+            headerText = headerText + Environment.NewLine + this.Text + Environment.NewLine + lblFilter.Text;
+            TextBrick title1 = e.Graph.DrawString(headerText, Color.Navy,
                 new RectangleF(0, 0, 900, 60),
                 DevExpress.XtraPrinting.BorderSide.None);
             title1.Font = new Font("Arial", 16);
@@ -1550,7 +1535,7 @@ namespace SYRAREX.Winform
         private void pivotGridControl1_CellDoubleClick(object sender, DevExpress.XtraPivotGrid.PivotCellEventArgs e)
         {
             var dataSet = e.CreateDrillDownDataSource();
-            string filtertext = e.DataField.FieldName.ToString() + ">0 ";
+            string filtertext = e.DataField.FieldName + ">0 ";
             var detailForm = this.CreateDrillDownForm(dataSet, filtertext);
             detailForm.ShowDialog();
             detailForm.Dispose();
