@@ -69,7 +69,7 @@ namespace SYRAREX.Winform
             this.pivotGridControl1.OptionsPrint.PrintFilterHeaders = DevExpress.Utils.DefaultBoolean.False;
             this.pivotGridControl1.Size = new System.Drawing.Size(963, 380);
             this.pivotGridControl1.TabIndex = 0;
-            this.pivotGridControl1.CustomCellDisplayText += new DevExpress.XtraPivotGrid.PivotCellDisplayTextEventHandler(this.pivotGridControl1_CustomCellDisplayText_1);
+            this.pivotGridControl1.CustomCellDisplayText += new DevExpress.XtraPivotGrid.PivotCellDisplayTextEventHandler(this.pivotGridControl1_CustomCellDisplayText);
             this.pivotGridControl1.CellDoubleClick += new DevExpress.XtraPivotGrid.PivotCellEventHandler(this.pivotGridControl1_CellDoubleClick);
             // 
             // pivotGridField1
@@ -165,7 +165,7 @@ namespace SYRAREX.Winform
             this.btnLoadFilter.Size = new System.Drawing.Size(75, 23);
             this.btnLoadFilter.TabIndex = 2;
             this.btnLoadFilter.Text = "Load Filter";
-            this.btnLoadFilter.Click += new System.EventHandler(this.btnLoadFilter_Click_2);
+            this.btnLoadFilter.Click += new System.EventHandler(this.btnLoadFilter_Click);
             // 
             // btnLoad
             // 
@@ -219,7 +219,7 @@ namespace SYRAREX.Winform
             this.Name = "frmPivotReport";
             this.Text = "Report";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.Load += new System.EventHandler(this.frmPivot_Load);
+            this.Load += new System.EventHandler(this.frmPivotReport_Load);
             ((System.ComponentModel.ISupportInitialize)(this.pivotGridControl1)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.splitContainerControl1.Panel1)).EndInit();
             this.splitContainerControl1.Panel1.ResumeLayout(false);

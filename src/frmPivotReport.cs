@@ -116,7 +116,7 @@ namespace SYRAREX.Winform
 
             return table;
         }
-        private DataTable ConvertJsonDataToDataTableWithDataType(List<dynamic> jsonData, DataTable table1)
+        private DataTable ConvertJsonDataToDataTableWithDataType(List<dynamic> jsonData, DataTable dataTypeTable)
         {
             if (jsonData == null || jsonData.Count == 0)
             {
@@ -137,9 +137,9 @@ namespace SYRAREX.Winform
                     foreach (var property in jObject.Properties())
                     {
                         Type columnType = typeof(string);
-                        if (table1.Rows.Count > 0)
+                        if (dataTypeTable.Rows.Count > 0)
                         {
-                            var matchingRow = table1.AsEnumerable()
+                            var matchingRow = dataTypeTable.AsEnumerable()
                                                     .FirstOrDefault(r => r["ResultName"].ToString().Equals(property.Name, StringComparison.OrdinalIgnoreCase));
                             if (matchingRow != null)
                             {
@@ -250,7 +250,7 @@ namespace SYRAREX.Winform
             return table;
         }
 
-        private void BindDataToGridControl(DataTable table, DataTable table1)  
+        private void BindDataToGridControl(DataTable table, DataTable dataTypeTable)  
         {
             gridView1.Columns.Clear();
             gridControl1.DataSource = table;
@@ -334,13 +334,13 @@ namespace SYRAREX.Winform
             return decimal.TryParse(value?.ToString(), out _);
         }
 
-        private async void frmPivot_Load(object sender, EventArgs e)
+        private async void frmPivotReport_Load(object sender, EventArgs e)
         {
             try
             {
-                string[] str = this.Tag.ToString().Split(',');
-                pageID = Convert.ToInt32(str[0]);
-                pagetype = str[1];
+                string[] tagValues = this.Tag.ToString().Split(',');
+                pageID = Convert.ToInt32(tagValues[0]);
+                pagetype = tagValues[1];
                 Dictionary<string, object> keyValuePairs = new Dictionary<string, object>();
                 keyValuePairs.Add("pPageID", pageID);
                 keyValuePairs.Add("pLoggedInUserID", Properties.Settings.Default.UserID);
@@ -848,7 +848,7 @@ namespace SYRAREX.Winform
             {
                 case 2:
 
-                    Dictionary<string, object> keyValuePairs1 = new Dictionary<string, object>
+                    Dictionary<string, object> keyValuePairs = new Dictionary<string, object>
                     {
                       { "pFactoryID", Properties.Settings.Default.FactoryID },
                       { "pDataSource", dataSource },
@@ -857,7 +857,7 @@ namespace SYRAREX.Winform
                     };
 
                     string url = Config.Configuration["ApiSettings:BackEndApiUrl"] + "api/GenericSearchRegister/GetDropDownDataDictionary";
-                    var data = await commonFunctions.GetDataFromApi(url, keyValuePairs1);
+                    var data = await commonFunctions.GetDataFromApi(url, keyValuePairs);
 
                     var comboBox = new DevExpress.XtraEditors.SearchLookUpEdit();
                     comboBox.Properties.ValueMember = "ID";
@@ -977,7 +977,7 @@ namespace SYRAREX.Winform
             switch (cType)
             {
                 case 2:
-                    Dictionary<string, object> keyValuePairs1 = new Dictionary<string, object>
+                    Dictionary<string, object> keyValuePairs = new Dictionary<string, object>
                     {
                       { "pFactoryID", Properties.Settings.Default.FactoryID },
                       { "pDataSource", dataSource },
@@ -985,7 +985,7 @@ namespace SYRAREX.Winform
                       { "pLoggedInUserID", Properties.Settings.Default.UserID }
                     };
                     string url = Config.Configuration["ApiSettings:BackEndApiUrl"] + "api/GenericSearchRegister/GetDropDownDataDictionary";
-                    var data = await commonFunctions.GetDataFromApi(url, keyValuePairs1);
+                    var data = await commonFunctions.GetDataFromApi(url, keyValuePairs);
 
                     var comboBox = new DevExpress.XtraEditors.SearchLookUpEdit();
                     comboBox.Properties.ValueMember = "ID";
@@ -1067,65 +1067,65 @@ namespace SYRAREX.Winform
                 }
             }
 
-            LayoutControl scroll1 = new LayoutControl();
+            LayoutControl layout = new LayoutControl();
 #pragma warning disable CA1416 // Validate platform compatibility
             foreach (var cl in scroll.Controls)
 #pragma warning restore CA1416 // Validate platform compatibility
             {
                 if (cl is LayoutControl)
                 {
-                    scroll1 = cl as LayoutControl;
+                    layout = cl as LayoutControl;
                 }
             }
 
 #pragma warning disable CA1416 // Validate platform compatibility
-            foreach (Control ctrl in scroll1.Controls)
+            foreach (Control ctrl in layout.Controls)
 #pragma warning restore CA1416 // Validate platform compatibility
             {
                 Boolean isfilled = false;
                 if (ctrl.Tag != null)
                 {
-                    string[] strStringArray = ctrl.Tag.ToString().Split(new string[] { "$" }, System.StringSplitOptions.None);
+                    string[] tagValues = ctrl.Tag.ToString().Split(new string[] { "$" }, System.StringSplitOptions.None);
 
 
-                    if (ctrl is DevExpress.XtraEditors.SearchLookUpEdit txtctrl && txtctrl.EditValue != null)
+                    if (ctrl is DevExpress.XtraEditors.SearchLookUpEdit lookupctrl && lookupctrl.EditValue != null)
                     {
-                        FilterCriteria = FilterCriteria + " AND " + strStringArray[0] + "= '" + Convert.ToString(txtctrl.EditValue).Replace("'", "''") + "'";
-                        FilterText = FilterText + " | " + strStringArray[2] + " = " + txtctrl.Text;
+                        FilterCriteria = FilterCriteria + " AND " + tagValues[0] + "= '" + Convert.ToString(lookupctrl.EditValue).Replace("'", "''") + "'";
+                        FilterText = FilterText + " | " + tagValues[2] + " = " + lookupctrl.Text;
                         isfilled = true;
                     }
                     else if (ctrl is DevExpress.XtraEditors.DateEdit dtctrl && dtctrl.EditValue != null)
                     {
-                        if (strStringArray[3] == "4") //Greater than or equal
+                        if (tagValues[3] == "4") //Greater than or equal
                         {
-                            FilterCriteria = FilterCriteria + " AND " + strStringArray[0] + ">= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'";
-                            FilterText = FilterText + " | " + strStringArray[2] + " From : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
+                            FilterCriteria = FilterCriteria + " AND " + tagValues[0] + ">= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'";
+                            FilterText = FilterText + " | " + tagValues[2] + " From : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
 
                         }
-                        else if (strStringArray[3] == "5") //Less than or equal
+                        else if (tagValues[3] == "5") //Less than or equal
                         {
-                            FilterCriteria = FilterCriteria + " AND " + strStringArray[0] + "<= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'";
-                            FilterText = FilterText + " | " + strStringArray[2] + " To : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
+                            FilterCriteria = FilterCriteria + " AND " + tagValues[0] + "<= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'";
+                            FilterText = FilterText + " | " + tagValues[2] + " To : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
 
                         }
                         else
                         {
-                            FilterCriteria = FilterCriteria + " AND " + strStringArray[0] + "= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'";
-                            FilterText = FilterText + " | " + strStringArray[2] + " = " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
+                            FilterCriteria = FilterCriteria + " AND " + tagValues[0] + "= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'";
+                            FilterText = FilterText + " | " + tagValues[2] + " = " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
                         }
 
                         isfilled = true;
                     }
                     else if (ctrl is DevExpress.XtraEditors.TextEdit textctrl && !string.IsNullOrWhiteSpace(textctrl.Text))
                     {
-                        FilterCriteria = FilterCriteria + " AND " + strStringArray[0] + "= '" + textctrl.Text.Replace("'", "''") + "'";
-                        FilterText = FilterText + " | " + strStringArray[2] + " = " + textctrl.Text;
+                        FilterCriteria = FilterCriteria + " AND " + tagValues[0] + "= '" + textctrl.Text.Replace("'", "''") + "'";
+                        FilterText = FilterText + " | " + tagValues[2] + " = " + textctrl.Text;
                         isfilled = true;
                     }
 
-                    if (!isfilled & strStringArray[1] == "True")
+                    if (!isfilled & tagValues[1] == "True")
                     {
-                        MessageBox.Show("Select " + strStringArray[2]);
+                        MessageBox.Show("Select " + tagValues[2]);
                         return false;
                     }
                 }
@@ -1149,78 +1149,78 @@ namespace SYRAREX.Winform
                 }
             }
 
-            LayoutControl scroll1 = new LayoutControl();
+            LayoutControl layout = new LayoutControl();
 #pragma warning disable CA1416 // Validate platform compatibility
             foreach (var cl in scroll.Controls)
 #pragma warning restore CA1416 // Validate platform compatibility
             {
                 if (cl is LayoutControl)
                 {
-                    scroll1 = cl as LayoutControl;
+                    layout = cl as LayoutControl;
                 }
             }
 
 #pragma warning disable CA1416 // Validate platform compatibility
-            foreach (Control ctrl in scroll1.Controls)
+            foreach (Control ctrl in layout.Controls)
 #pragma warning restore CA1416 // Validate platform compatibility
             {
                 Boolean isfilled = false;
                 if (ctrl.Tag != null)
                 {
 
-                    string[] strStringArray = ctrl.Tag.ToString().Split(new string[] { "," }, System.StringSplitOptions.None);
+                    string[] tagValues = ctrl.Tag.ToString().Split(new string[] { "," }, System.StringSplitOptions.None);
 
 
-                    if (strStringArray[2] == "A.FactoryID")
+                    if (tagValues[2] == "A.FactoryID")
                     {
                         FilterCriteria = FilterCriteria + "A.FactoryID  = " + Properties.Settings.Default.FactoryID.ToString() + " AND ";
                     }
-                    if (strStringArray[2] == "A.SubDivisionID")
+                    if (tagValues[2] == "A.SubDivisionID")
                     {
                         FilterCriteria = FilterCriteria + "A.SubDivisionID  = " + Properties.Settings.Default.SubDivisionID.ToString() + " AND ";
                     }
-                    if (strStringArray[2] == "X.UserID")
+                    if (tagValues[2] == "X.UserID")
                     {
                         FilterCriteria = FilterCriteria + "X.UserID  = " + Properties.Settings.Default.UserID.ToString() + " AND ";
                     }
-                    if (ctrl is DevExpress.XtraEditors.SearchLookUpEdit txtctrl && txtctrl.EditValue != null)
+                    if (ctrl is DevExpress.XtraEditors.SearchLookUpEdit lookupctrl && lookupctrl.EditValue != null)
                     {
-                        FilterCriteria = FilterCriteria + "" + strStringArray[2] + "= '" + Convert.ToString(txtctrl.EditValue).Replace("'", "''") + "'" + " AND ";
-                        FilterText = FilterText + " | " + strStringArray[0] + " = " + txtctrl.Text;
+                        FilterCriteria = FilterCriteria + "" + tagValues[2] + "= '" + Convert.ToString(lookupctrl.EditValue).Replace("'", "''") + "'" + " AND ";
+                        FilterText = FilterText + " | " + tagValues[0] + " = " + lookupctrl.Text;
                         isfilled = true;
                     }
                     else if (ctrl is DevExpress.XtraEditors.DateEdit dtctrl && dtctrl.EditValue != null)
                     {
-                        if (strStringArray[3] == "16") //From date
+                        if (tagValues[3] == "16") //From date
                         {
-                            FilterCriteria = FilterCriteria + " CONVERT(DATE, " + strStringArray[2] + ") >= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'" + " AND ";
-                            FilterText = FilterText + " | " + strStringArray[0] + " From : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
+                            FilterCriteria = FilterCriteria + " CONVERT(DATE, " + tagValues[2] + ") >= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'" + " AND ";
+                            FilterText = FilterText + " | " + tagValues[0] + " From : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
 
                         }
-                        else if (strStringArray[3] == "17") //To date
+                        else if (tagValues[3] == "17") //To date
                         {
-                            FilterCriteria = FilterCriteria + " CONVERT(DATE, " + strStringArray[2] + ") <= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'" + " AND ";
-                            FilterText = FilterText + " | " + strStringArray[0] + " To : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
+                            FilterCriteria = FilterCriteria + " CONVERT(DATE, " + tagValues[2] + ") <= '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'" + " AND ";
+                            FilterText = FilterText + " | " + tagValues[0] + " To : " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
 
                         }
                         else
                         {
-                            FilterCriteria = FilterCriteria + " CONVERT(DATE, " + strStringArray[2] + ") = '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'" + " AND ";
-                            FilterText = FilterText + " | " + strStringArray[0] + " = " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
+                            FilterCriteria = FilterCriteria + " CONVERT(DATE, " + tagValues[2] + ") = '" + dtctrl.DateTime.ToString("dd-MMM-yyyy") + "'" + " AND ";
+                            FilterText = FilterText + " | " + tagValues[0] + " = " + dtctrl.DateTime.ToString("dd-MMM-yyyy");
                         }
 
                         isfilled = true;
                     }
                     else if (ctrl is DevExpress.XtraEditors.TextEdit textctrl && !string.IsNullOrWhiteSpace(textctrl.Text))
                     {
-                        FilterCriteria = FilterCriteria + strStringArray[2] + "= '" + textctrl.Text.Replace("'", "''") + "'" + " AND ";
-                        FilterText = FilterText + " | " + strStringArray[0] + " = " + textctrl.Text;
+                        FilterCriteria = FilterCriteria + tagValues[2] + "= '" + textctrl.Text.Replace("'", "''") + "'" + " AND ";
+                        FilterText = FilterText + " | " + tagValues[0] + " = " + textctrl.Text;
                         isfilled = true;
                     }
 
-                    if (!isfilled & strStringArray[1] == "True")
+                    if (!isfilled & tagValues[1] == "True")
                     {
-                        MessageBox.Show("Select " + strStringArray[0]);
+                        MessageBox.Show("Select " + tagValues[0]);
                         return false;
                     }
                 }
@@ -1266,7 +1266,7 @@ namespace SYRAREX.Winform
                 api = "api/GenericPageRegister/GetGenericPageRegisterDataType";
                 url = Config.Configuration["ApiSettings:BackEndApiUrl"] + api;
                 List<dynamic> dataType = await commonFunctions.GetDataFromApi(url, keyValuePairs);
-                DataTable table1 = ConvertJsonDataToDataTable(dataType);
+                DataTable dataTypeTable = ConvertJsonDataToDataTable(dataType);
 
                 keyValuePairs = new Dictionary<string, object>();
                 keyValuePairs.Add("pFactoryID", Properties.Settings.Default.FactoryID);
@@ -1288,10 +1288,10 @@ namespace SYRAREX.Winform
                     searchData = await commonFunctions.GetDataFromApi(url, keyValuePairs);
                 }
 
-                DataTable tab = ConvertJsonDataToDataTableWithDataType(searchData, table1);
+                DataTable table = ConvertJsonDataToDataTableWithDataType(searchData, dataTypeTable);
 
-                BindDataToPivotControlGeneric(tab);
-                BindDataToGridControl(tab, table1);
+                BindDataToPivotControlGeneric(table);
+                BindDataToGridControl(table, dataTypeTable);
 
                 this.popupContainerEdit.ClosePopup();
             }
@@ -1308,11 +1308,11 @@ namespace SYRAREX.Winform
             }
         }
 
-        private async void btnLoadFilter_Click_2(object sender, EventArgs e)
+        private async void btnLoadFilter_Click(object sender, EventArgs e)
         {
             this.popupContainerEdit.ShowPopup();
         }
-        private void pivotGridControl1_CustomCellDisplayText_1(object sender, DevExpress.XtraPivotGrid.PivotCellDisplayTextEventArgs e)
+        private void pivotGridControl1_CustomCellDisplayText(object sender, DevExpress.XtraPivotGrid.PivotCellDisplayTextEventArgs e)
         {
             // Check if the value is zero
             if (e.Value != null && e.Value is decimal && (decimal)e.Value == 0)
@@ -1413,7 +1413,7 @@ namespace SYRAREX.Winform
             new RectangleF(850, 20, 200, 60),
             DevExpress.XtraPrinting.BorderSide.None);
         }
-        void y_CreateReportHeaderArea(object sender, CreateAreaEventArgs e)
+        void printableComponentLink1_CreateReportHeaderArea(object sender, CreateAreaEventArgs e)
         {
             string headerText = "NT";
             headerText = headerText + Environment.NewLine + this.Text + Environment.NewLine + lblFilter.Text;
@@ -1443,7 +1443,7 @@ namespace SYRAREX.Winform
                 {
                     printableComponentLink1.Component = this.gridControl1;
                 }
-                printableComponentLink1.CreateReportHeaderArea += new CreateAreaEventHandler(this.y_CreateReportHeaderArea);
+                printableComponentLink1.CreateReportHeaderArea += new CreateAreaEventHandler(this.printableComponentLink1_CreateReportHeaderArea);
 
                 this.saveFileDialog1.Filter = "Excel (2003)(.xls)|*.xls|Excel (2010) (.xlsx)|*.xlsx |RichText File (.rtf)|*.rtf |Pdf File (.pdf)|*.pdf |Html File (.html)|*.html";
                 if (this.saveFileDialog1.ShowDialog() == DialogResult.OK)
